@@ -17,6 +17,8 @@ public static class Player
     /// <summary>Frame time that runs on after each command, so moves and effects finish.</summary>
     public const float Settle = 3;
 
+    const string Help = "Commands: click NAME, hover NAME, look, quit";
+
     static Transform _assets;
 
     static int Main(string[] args)
@@ -27,7 +29,7 @@ public static class Player
             Console.WriteLine("Usage: dotnet run --project play -- dress|hats");
             return 1;
         }
-        Console.WriteLine("Commands: click NAME, hover NAME, look, quit");
+        Console.WriteLine(Help);
         Loop.Run(Settle);
         string line;
         while (game != null && (line = Console.ReadLine()) != null && line.Trim() != "quit")
@@ -64,7 +66,7 @@ public static class Player
         }
         else
         {
-            Console.WriteLine("Commands: click NAME, hover NAME, look, quit");
+            Console.WriteLine(Help);
         }
         Loop.Run(Settle);
     }

@@ -15,7 +15,7 @@ namespace EduUtils.Events
 
         internal static void Raise(GameObject target, MouseEventType type)
         {
-            if (target != null && target.TryGetComponent(out MouseEventSystem system) && system != null)
+            if (target != null && target.TryGetComponent(out MouseEventSystem system))
             {
                 system.MouseEvent?.Invoke(target, type);
             }

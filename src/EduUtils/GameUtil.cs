@@ -34,7 +34,7 @@ namespace EduUtils.GameUtil
 
         public void addBlock(int number) => _blocks.Add(number);
         public int getLastBlock() => _blocks[_blocks.Count - 1];
-        public bool hasNumbersLeft() => _numbers.Any(n => !_blocks.Contains(n));
+        public bool hasNumbersLeft() => Left().Length > 0;
         public void Reset() => _blocks.Clear();
         internal int[] Left() => _numbers.Where(n => !_blocks.Contains(n)).ToArray();
     }

@@ -53,7 +53,7 @@ namespace UnityEngine
             coroutines.Clear();
         }
 
-        static bool Runs(MonoBehaviour b) => b != null && b.enabled && b.gameObject.activeInHierarchy;
+        static bool Runs(MonoBehaviour b) => b.enabled && b.gameObject.activeInHierarchy;
 
         static void Send(Component c, string message) =>
             c.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes)
