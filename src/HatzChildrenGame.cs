@@ -204,6 +204,8 @@ namespace Games
                 // Each hat reacts to one click only: a right one is taken out of play, and a wrong
                 // one stays grayed and unclickable.
                 target.GetComponent<MouseEventSystem>().MouseEvent -= HandleHatMouseEvents;
+                // No exit event reaches the hat from now on, so its hover outline goes here.
+                HandleClotheExitEvent(target);
 
                 // The hat's sibling index is its variant number, and it counts as right when it
                 // equals the last block in _hatRandom's rule.

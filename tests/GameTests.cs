@@ -163,6 +163,8 @@ public class HatsGameTests : PlayerTest
         Assert.Single(Object.FindObjectsOfType<ParticleSystemCleaner>());
         var color = Visible(wrong).Single(r => r.GetComponent<Collider2D>() != null).color;
         Assert.True(color.r == color.g && color.g == color.b);
+        Player.Command("hover " + target);
+        Assert.Empty(Visible(wrong + "(Clone)"));
         Player.Command("click " + wrong);
         Assert.Equal(1, Count("BAD!"));
         Assert.Equal(1, Count("[sound] bad"));
