@@ -1,4 +1,4 @@
-// One test a job of shared/NOTES.md through the player's scenes, then the rules that the jobs rest on.
+// One test for each way to play the two games, through the player's scenes, then the rules that play rests on.
 using System;
 using System.IO;
 using System.Linq;
@@ -52,7 +52,7 @@ public class DressGameTests : PlayerTest
     string Voice => Regex.Matches(Output, @"\[sound\] (.+)\r?\nAsking for").Last().Groups[1].Value;
 
     [Fact]
-    public void D1_RightPicksDressBubuFromBothHoldersToTheEnd()
+    public void RightPicksDressBubuFromBothHoldersToTheEnd()
     {
         var asked = new string[6];
         for (int i = 0; i < 6; i++)
@@ -70,7 +70,7 @@ public class DressGameTests : PlayerTest
     }
 
     [Fact]
-    public void D2_WrongPickHidesTheItemUntilTheNextItemIsAsked()
+    public void WrongPickHidesTheItemUntilTheNextItemIsAsked()
     {
         string asked = Asked, wrong = Items.Take(6).First(i => i != asked);
         Press(wrong, 0.1f);
@@ -84,7 +84,7 @@ public class DressGameTests : PlayerTest
     }
 
     [Fact]
-    public void D3_ReplayRepeatsTheVoiceButNotWhileTheRightPickFlies()
+    public void ReplayRepeatsTheVoiceButNotWhileTheRightPickFlies()
     {
         string voice = Voice;
         Player.Command("click replay");
@@ -95,7 +95,7 @@ public class DressGameTests : PlayerTest
     }
 
     [Fact]
-    public void D4_HoverShowsTheDarkOutlineAndLeavingHidesIt()
+    public void HoverShowsTheDarkOutlineAndLeavingHidesIt()
     {
         Player.Command("hover greenhat");
         Assert.Equal(Color.black, Visible("greenhat(Clone)").Single().color);
@@ -134,7 +134,7 @@ public class HatsGameTests : PlayerTest
     static string[] Worn() => Variants.SelectMany(Visible).Where(r => r.GetComponent<Collider2D>() == null).Select(r => r.name).ToArray();
 
     [Fact]
-    public void H1_EachRoundTheMissingVariantIsPickedUntilEveryVariantWasTarget()
+    public void EachRoundTheMissingVariantIsPickedUntilEveryVariantWasTarget()
     {
         var targets = Enumerable.Range(0, 4).Select(_ =>
         {
@@ -156,7 +156,7 @@ public class HatsGameTests : PlayerTest
     }
 
     [Fact]
-    public void H2_WrongPickTurnsTheHatGrayAndTakesNoMoreClicks()
+    public void WrongPickTurnsTheHatGrayAndTakesNoMoreClicks()
     {
         string target = Worn()[0], wrong = Clickable().First(h => h != target);
         Press(wrong, 0.1f);
@@ -173,7 +173,7 @@ public class HatsGameTests : PlayerTest
     }
 
     [Fact]
-    public void H3_HoverShowsTheDarkOutlineAndLeavingHidesIt()
+    public void HoverShowsTheDarkOutlineAndLeavingHidesIt()
     {
         string[] hats = Clickable();
         Player.Command("hover " + hats[0]);
