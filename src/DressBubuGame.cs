@@ -58,7 +58,7 @@ namespace Games
         /// </summary>
         private bool _lockEvents;
 
-        private string _lastAskedClotheName;
+        private string _lastAskedSoundName;
 
         /// <summary>
         /// Wrong picks hidden during the current question, shown again once the next item is asked.
@@ -115,7 +115,7 @@ namespace Games
         {
             if (type == MouseEventType.CLICK && !_lockEvents)
             {
-                PlaySound(_lastAskedClotheName);
+                PlaySound(_lastAskedSoundName);
             }
         }
 
@@ -150,8 +150,8 @@ namespace Games
         {
             // Stores the voice clip name rather than the item name, so the replay button can play
             // it directly.
-            _lastAskedClotheName = _stuffSoundsMap[askedClotheName];
-            PlaySound(_lastAskedClotheName);
+            _lastAskedSoundName = _stuffSoundsMap[askedClotheName];
+            PlaySound(_lastAskedSoundName);
         }
 
         public void PlaySound(string soundName)
