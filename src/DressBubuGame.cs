@@ -50,7 +50,7 @@ namespace Games
         private SoundClip _goodSound;
         private SoundClip _badSound;
 
-        private Coroutine _blinckCoroutine;
+        private Coroutine _blinkCoroutine;
         private DressPart _currentPart;
         /// <summary>
         /// Set from a correct pick until the next item is asked; while set, clicks and replays are
@@ -168,9 +168,9 @@ namespace Games
                 return;
             }
 
-            if (_blinckCoroutine != null)
+            if (_blinkCoroutine != null)
             {
-                StopCoroutine(_blinckCoroutine);
+                StopCoroutine(_blinkCoroutine);
             }
 
             if (isCorrect)
